@@ -1,0 +1,7 @@
+namespace Monitile.Core.Models;
+
+public enum LaunchType
+{
+    Exe,
+    Aumid,
+}

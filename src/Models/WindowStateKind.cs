@@ -1,0 +1,8 @@
+namespace Monitile.Core.Models;
+
+public enum WindowStateKind
+{
+    Normal,
+    Minimized,
+    Maximized,
+}
