@@ -11,7 +11,7 @@ public sealed class WindowEnumerator
 {
     public List<LiveWindow> Enumerate(AppSettings? settings)
     {
-        var excluded = new HashSet<string>(settings?.ExcludedExeNames ?? new List<string>(), StringComparer.OrdinalIgnoreCase);
+        var excluded = new HashSet<string>(settings?.ExcludedExeNames ?? [], StringComparer.OrdinalIgnoreCase);
         var result = new List<LiveWindow>();
         NativeMethods.EnumWindows((hwnd, _) =>
         {
