@@ -1,4 +1,3 @@
-using System;
 using Monitile.Core.Models;
 
 namespace Monitile.Core.Services;

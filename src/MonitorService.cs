@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices;
 using Monitile.Core.Interop;
 using Monitile.Core.Models;
 
