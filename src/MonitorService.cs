@@ -23,7 +23,6 @@ public sealed class MonitorService
             int dpi = 96;
             if (NativeMethods.GetDpiForMonitor(hMon, MonitorDpiType.Effective, out var dpiX, out _) == 0 && dpiX > 0)
                 dpi = (int)dpiX;
-            bool primary = (mi.Flags & NativeMethods.MONITORINFOF_PRIMARY) != 0;
             result.Add(new MonitorInfoModel
             {
                 DeviceName = mi.Device,
@@ -31,7 +30,7 @@ public sealed class MonitorService
                 BoundsVirtual = mi.Monitor.ToModel(),
                 WorkAreaVirtual = mi.Work.ToModel(),
                 Dpi = dpi,
-                IsPrimary = primary,
+                IsPrimary = (mi.Flags & NativeMethods.MONITORINFOF_PRIMARY) != 0,
             });
             return true;
         }, IntPtr.Zero);
